@@ -173,10 +173,9 @@ public class LevelCompleteShopManager : MonoBehaviour
             }
                 else
                 {
-                    // OnCoin takes no parameter. It reads this field when it resumes, after its
-                    // delay.
+                    // OnCoin takes the box's index, so each coroutine reveals its own box.
                     numb = num;
-                    StartCoroutine(OnCoin());
+                    StartCoroutine(OnCoin(num));
                     Buttons[num].transform.GetChild(0).GetComponent<Animator>().SetBool("unlock", true);
                     // Coins are saved right away. The displayed total only updates when OnCoin
                     // resumes, 0.5 s later.
@@ -208,7 +207,7 @@ public class LevelCompleteShopManager : MonoBehaviour
         Buttons[characterNum].transform.GetChild(2).gameObject.SetActive(true);
         Buttons[characterNum].GetComponent<Button>().interactable = false;
     }
-    IEnumerator OnCoin()
+    IEnumerator OnCoin(int numb)
     {
         Debug.Log(0 + " " + numb + " " + characterNum);
         yield return new WaitForSeconds(0.5f);

@@ -93,6 +93,8 @@ public class LevelCompleteShopTests
         m.MoreGift_CallBack();
         for (int i = 3; i < 6; i++) m.SelectButton(i);
         Assert.True(m.chooseText.activeSelf);
+        Engine.Run(2);
+        Assert.All(m.Buttons.Skip(3).Take(3), b => Assert.False(b.GetComponent<Button>().interactable));
     }
 
     [Theory]
