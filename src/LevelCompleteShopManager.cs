@@ -34,7 +34,6 @@ public class LevelCompleteShopManager : MonoBehaviour
     bool skin;
     bool trail;
     bool on = true;
-    int numb;
     int get3xCount;
     void Start()
     {
@@ -174,7 +173,6 @@ public class LevelCompleteShopManager : MonoBehaviour
                 else
                 {
                     // OnCoin takes the box's index, so each coroutine reveals its own box.
-                    numb = num;
                     StartCoroutine(OnCoin(num));
                     Buttons[num].transform.GetChild(0).GetComponent<Animator>().SetBool("unlock", true);
                     // Coins are saved right away. The displayed total only updates when OnCoin
