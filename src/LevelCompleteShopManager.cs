@@ -205,31 +205,31 @@ public class LevelCompleteShopManager : MonoBehaviour
         Buttons[characterNum].transform.GetChild(2).gameObject.SetActive(true);
         Buttons[characterNum].GetComponent<Button>().interactable = false;
     }
-    IEnumerator OnCoin(int numb)
+    IEnumerator OnCoin(int num)
     {
-        Debug.Log(0 + " " + numb + " " + characterNum);
+        Debug.Log(0 + " " + num + " " + characterNum);
         yield return new WaitForSeconds(0.5f);
         Coinstext.text = PlayerPrefs.GetInt("Coins") + "";
-        Buttons[numb].transform.GetChild(1).gameObject.SetActive(true);
-        Buttons[numb].transform.GetChild(1).gameObject.SetActive(true);
-        Buttons[numb].transform.GetChild(1).gameObject.SetActive(true);
-        Buttons[numb].transform.GetChild(1).gameObject.GetComponent<Animator>().Rebind();
-        Buttons[numb].transform.GetChild(1).gameObject.GetComponent<Animator>().enabled=true;
-        Buttons[numb].transform.GetChild(1).gameObject.GetComponent<Animator>().Play(0);
-        Buttons[numb].GetComponent<Button>().interactable = false;
+        Buttons[num].transform.GetChild(1).gameObject.SetActive(true);
+        Buttons[num].transform.GetChild(1).gameObject.SetActive(true);
+        Buttons[num].transform.GetChild(1).gameObject.SetActive(true);
+        Buttons[num].transform.GetChild(1).gameObject.GetComponent<Animator>().Rebind();
+        Buttons[num].transform.GetChild(1).gameObject.GetComponent<Animator>().enabled=true;
+        Buttons[num].transform.GetChild(1).gameObject.GetComponent<Animator>().Play(0);
+        Buttons[num].GetComponent<Button>().interactable = false;
         yield return new WaitForSeconds(0.7f);
         // If the coin label is still fully transparent after the first pass, the reveal is played
         // again.
-        if (Buttons[numb].transform.GetChild(1).gameObject.GetComponent<CanvasGroup>().alpha == 0)
+        if (Buttons[num].transform.GetChild(1).gameObject.GetComponent<CanvasGroup>().alpha == 0)
         {
             Coinstext.text = PlayerPrefs.GetInt("Coins") + "";
-            Buttons[numb].transform.GetChild(1).gameObject.SetActive(true);
-            Buttons[numb].transform.GetChild(1).gameObject.SetActive(true);
-            Buttons[numb].transform.GetChild(1).gameObject.SetActive(true);
-            Buttons[numb].transform.GetChild(1).gameObject.GetComponent<Animator>().Rebind();
-            Buttons[numb].transform.GetChild(1).gameObject.GetComponent<Animator>().enabled = true;
-            Buttons[numb].transform.GetChild(1).gameObject.GetComponent<Animator>().Play(0);
-            Buttons[numb].GetComponent<Button>().interactable = false;
+            Buttons[num].transform.GetChild(1).gameObject.SetActive(true);
+            Buttons[num].transform.GetChild(1).gameObject.SetActive(true);
+            Buttons[num].transform.GetChild(1).gameObject.SetActive(true);
+            Buttons[num].transform.GetChild(1).gameObject.GetComponent<Animator>().Rebind();
+            Buttons[num].transform.GetChild(1).gameObject.GetComponent<Animator>().enabled = true;
+            Buttons[num].transform.GetChild(1).gameObject.GetComponent<Animator>().Play(0);
+            Buttons[num].GetComponent<Button>().interactable = false;
         }
        
     }
